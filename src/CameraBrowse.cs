@@ -77,6 +77,9 @@ namespace ASCOM.RenlaBex
 						Driver.filtersUnInitialize(Handle);
 						Driver.filtersRelease(Handle);
 					}
+					else
+						// An id that is not listed is dropped, so that each row's index is its id's.
+						CameraIds.RemoveAt(Ind--);
 				}
 			}
 		}
@@ -94,13 +97,13 @@ namespace ASCOM.RenlaBex
 			{
 				SelectedCameraId = "";
 			}
-			// Dispose closes the modal dialog. SelectedCameraId is still readable afterwards.
-			Dispose();
+			// Close ends the modal dialog. SelectedCameraId is still readable afterwards.
+			Close();
 		}
 
 		private void buttonCancel_Click(object sender, System.EventArgs e)
 		{
-			Dispose();
+			Close();
 		}
 
 		private void listBoxCameras_DoubleClick(object sender, System.EventArgs e)
@@ -114,7 +117,7 @@ namespace ASCOM.RenlaBex
 			{
 				SelectedCameraId = "";
 			}
-			Dispose();
+			Close();
 		}
 
 		/// <summary>

@@ -24,5 +24,14 @@ namespace ASCOM.RenlaBex.Tests
 				profile.WriteValue("ASCOM.RenlaBex.StandaloneFilterWheel64", "camera id", id);
 			}
 		}
+
+		public static string SavedId()
+		{
+			using (Profile profile = new Profile())
+			{
+				profile.DeviceType = "FilterWheel";
+				return profile.GetValue("ASCOM.RenlaBex.StandaloneFilterWheel64", "camera id");
+			}
+		}
 	}
 }
