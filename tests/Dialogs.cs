@@ -7,8 +7,8 @@ namespace ASCOM.RenlaBex.Tests
 {
 	/// <summary>
 	/// Works the driver's dialogs as a user does: each step runs on the UI thread, on the form of
-	/// its name or title, once that form is shown. Returns false when the dialogs had to be closed because
-	/// they no longer answered 10 s after the last step.
+	/// its name or title, once that form is shown. Returns false when the forms still open 10 s
+	/// after the last step had to be disposed because they no longer answered.
 	/// </summary>
 	static class Dialogs
 	{
