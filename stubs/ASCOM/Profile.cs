@@ -9,9 +9,14 @@ namespace ASCOM.Utilities
 	{
 		public string DeviceType;
 
+		string DriverKeyPath(string driverId)
+		{
+			return @"Software\ASCOM\" + DeviceType + @" Drivers\" + driverId;
+		}
+
 		RegistryKey DriverKey(string driverId)
 		{
-			return Registry.CurrentUser.CreateSubKey(@"Software\ASCOM\" + DeviceType + @" Drivers\" + driverId);
+			return Registry.CurrentUser.CreateSubKey(DriverKeyPath(driverId));
 		}
 
 		/// <summary>
@@ -39,7 +44,7 @@ namespace ASCOM.Utilities
 
 		public void Unregister(string driverId)
 		{
-			Registry.CurrentUser.DeleteSubKeyTree(@"Software\ASCOM\" + DeviceType + @" Drivers\" + driverId, false);
+			Registry.CurrentUser.DeleteSubKeyTree(DriverKeyPath(driverId), false);
 		}
 
 		public void Dispose()
