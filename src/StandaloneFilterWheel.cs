@@ -39,6 +39,11 @@ namespace ASCOM.RenlaBex
 		/// 0 means no wheel chosen, so ConnectToCamera takes the first enumerated id instead.
 		/// </summary>
 		private uint CameraId = 0;
+		/// <summary>
+		/// The id whose claim is held while connected. Setup may change CameraId meanwhile; the new
+		/// id is used from the next connect.
+		/// </summary>
+		private uint ConnectedCameraId = 0;
 		private bool CameraConnected = false;
 
 		private short FilterPosition = 0;
@@ -168,7 +173,7 @@ namespace ASCOM.RenlaBex
 				{
 					// This drops only the filter claim. The handler releases the native handle
 					// once neither claim remains on the id.
-					CameraHandler.DisconnectCamera(CameraId, false, true);
+					CameraHandler.DisconnectCamera(ConnectedCameraId, false, true);
 					CameraHandle = (ulong)0xFFFFFFFFFFFFFFFF;
 				}
 				CameraConnected = false;
@@ -182,7 +187,7 @@ namespace ASCOM.RenlaBex
 			// entry.
 			if (CameraHandle != 0xFFFFFFFFFFFFFFFF)
 			{
-				CameraHandler.DisconnectCamera(CameraId, false, true);
+				CameraHandler.DisconnectCamera(ConnectedCameraId, false, true);
 				CameraHandle = (ulong)0xFFFFFFFFFFFFFFFF;
 			}
 			// If no wheel is enumerated the id stays 0. A found id is kept and is later saved by
@@ -207,6 +212,7 @@ namespace ASCOM.RenlaBex
 			// The entry exists here because ConnectCamera succeeded for this id.
 			CameraElem Handler = CameraHandler.FindId(CameraId, out i);
 
+			ConnectedCameraId = CameraId;
 			CameraDriverLock = Handler.CameraDriverLock;
 
 			uint lValue = 0;
@@ -264,7 +270,7 @@ namespace ASCOM.RenlaBex
 				{
 					FilterPosition = value;
                     // The position is recorded in the shared entry before the wheel is moved.
-                    CameraHandler.SetFilterWheel(CameraId, FilterPosition);
+                    CameraHandler.SetFilterWheel(ConnectedCameraId, FilterPosition);
 					if (CameraConnected)
 					{
 						// The native move is made under the shared lock so that calls from drivers

@@ -52,6 +52,8 @@ namespace ASCOM.RenlaBex.Tests
 			first.Connected = true;
 			Assert.Throws<DriverException>(() => second.Connected = true);
 
+			Assert.True(Dialogs.Drive(first.SetupDialog,
+				("WheelSetupDialogForm", setup => { Dialogs.Type(setup, "1305"); Dialogs.Click(setup, "cmdOK"); })));
 			first.Connected = false;
 			Assert.Equal(0UL, CameraHandler.GetCameraHandle(1201));
 			second.Connected = true;
