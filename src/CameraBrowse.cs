@@ -62,9 +62,14 @@ namespace ASCOM.RenlaBex
 					if (Handle != 0xFFFFFFFFFFFFFFFF && Handle != 0)
 					{
 						Driver.filtersInitialize(Handle);
-						// A failed read, or a false flag, counts as no wheel present.
+						// A failed read, or a false flag, counts as no wheel present, and the handle is
+						// released.
 						if ((Driver.filtersGetBoolean(Handle, Driver.gbConnected, out ibTest) == 0) || ibTest == 0)
+						{
+							Driver.filtersUnInitialize(Handle);
+							Driver.filtersRelease(Handle);
 							Handle = 0xFFFFFFFFFFFFFFFF;
+						}
 					}
 
 					if (Handle != 0xFFFFFFFFFFFFFFFF && Handle != 0)

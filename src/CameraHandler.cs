@@ -86,6 +86,7 @@ namespace ASCOM.RenlaBex
 				// A named global event is the system-wide claim on the id. If it can already be
 				// opened, another holder has the wheel, so the claim is refused.
 				EventWaitHandle wh = EventWaitHandle.OpenExisting("Global\\CZ_MORAVIAN_INSTRUMENTS_ASCOM_CAMERA_LOCK_" + CameraId.ToString());
+				wh.Close();
 				return false;
 			}
 			catch

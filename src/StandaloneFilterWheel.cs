@@ -217,29 +217,38 @@ namespace ASCOM.RenlaBex
 
 			uint lValue = 0;
 
-            // If the count cannot be read it stays 0, and then Position rejects every value.
-            FilterCount = 0;
-            if (Driver.filtersGetInteger(CameraHandle, Driver.giFilters, out lValue) != 0)
-                FilterCount = lValue;
-
-			if (FilterCount > 0)
+			// The filters are read under the shared lock, as every native call on the wheel is made.
+			Monitor.Enter(Handler.CameraDriverLock);
+			try
 			{
-				FilterOffsets = new int[FilterCount];
-				FilterNames = new string[FilterCount];
-				// One buffer is reused for every name. Passing 255 keeps the writes within its 256
-				// capacity.
-				StringBuilder String = new StringBuilder(256);
-				uint Color;
-				for (uint Ind = 0; Ind < FilterCount; Ind++)
+				// If the count cannot be read it stays 0, and then Position rejects every value.
+				FilterCount = 0;
+				if (Driver.filtersGetInteger(CameraHandle, Driver.giFilters, out lValue) != 0)
+					FilterCount = lValue;
+
+				if (FilterCount > 0)
 				{
-					// A filter whose entry cannot be read keeps a null name and a zero offset in
-					// freshly allocated arrays.
-					if (Driver.filtersEnumerateFilters(CameraHandle, Ind, 255, String, out Color, out n) != 0)
-                    {
-                        FilterNames[Ind] = String.ToString();
-                        FilterOffsets[Ind] = n;
-                    }
+					FilterOffsets = new int[FilterCount];
+					FilterNames = new string[FilterCount];
+					// One buffer is reused for every name. Passing 255 keeps the writes within its 256
+					// capacity.
+					StringBuilder String = new StringBuilder(256);
+					uint Color;
+					for (uint Ind = 0; Ind < FilterCount; Ind++)
+					{
+						// A filter whose entry cannot be read keeps a null name and a zero offset in
+						// freshly allocated arrays.
+						if (Driver.filtersEnumerateFilters(CameraHandle, Ind, 255, String, out Color, out n) != 0)
+						{
+							FilterNames[Ind] = String.ToString();
+							FilterOffsets[Ind] = n;
+						}
+					}
 				}
+			}
+			finally
+			{
+				Monitor.Exit(Handler.CameraDriverLock);
 			}
 		}
 
@@ -274,15 +283,17 @@ namespace ASCOM.RenlaBex
 					if (CameraConnected)
 					{
 						// The native move is made under the shared lock so that calls from drivers
-						// on the same wheel do not interleave.
-						Monitor.Enter(CameraDriverLock);
+						// on the same wheel do not interleave. A disconnect meanwhile replaces the
+						// field, so the lock entered is the one exited.
+						object Lock = CameraDriverLock;
+						Monitor.Enter(Lock);
 						try
 						{
 							Driver.filtersSetFilter(CameraHandle, (uint)FilterPosition);
 						}
 						finally
 						{
-							Monitor.Exit(CameraDriverLock);
+							Monitor.Exit(Lock);
 						}
 					}
 				}
@@ -352,6 +363,7 @@ namespace ASCOM.RenlaBex
 			{
 				CameraId = LastId;
 			}
+			ConfigForm.Dispose();
 			SaveSettings();
 		}
 
@@ -435,10 +447,21 @@ namespace ASCOM.RenlaBex
 		/// <returns></returns>
 		public string Action(string actionName, string actionParameters)
 		{
-			// The native re-initialise runs on the handle currently held.
+			// The native re-initialise runs on the handle currently held, under the shared lock.
 			if (actionName.ToUpper() == actionInitFiltres.ToUpper())
 			{
-				Driver.filtersReinitFilterWheel(CameraHandle);
+				if (!CameraConnected)
+					throw new System.Exception("Camera not connect.");
+				object Lock = CameraDriverLock;
+				Monitor.Enter(Lock);
+				try
+				{
+					Driver.filtersReinitFilterWheel(CameraHandle);
+				}
+				finally
+				{
+					Monitor.Exit(Lock);
+				}
 				return "ok";
 			}
 			else
@@ -478,6 +501,8 @@ namespace ASCOM.RenlaBex
 
 		public void Dispose()
 		{
+			// A driver disposed while connected gives up its claim, so the wheel can be connected again.
+			SetCameraConnect(false);
 		}
 		#endregion
 	}

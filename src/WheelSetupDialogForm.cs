@@ -52,6 +52,9 @@ namespace ASCOM.RenlaBex
             cb.CameraIds.Clear();
 
             WaitPanel.Show();
+            // Pending messages are handled now, so that the panel is painted before the scan holds
+            // the UI thread.
+            Application.DoEvents();
             // Enumeration fills the id list synchronously through the callback, and the scan then
             // probes each id. All of this runs on the UI thread while the wait panel is visible.
             Driver.filtersEnumerate(new Driver.EnumCallBack(cb.AddCamera));
@@ -73,6 +76,7 @@ namespace ASCOM.RenlaBex
                 textBoxCameraID.Text = cb.SelectedCameraId;
                 CameraIdText = textBoxCameraID.Text;
             }
+            cb.Dispose();
             cb = null;
         }
 
