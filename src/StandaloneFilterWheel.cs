@@ -218,8 +218,7 @@ namespace ASCOM.RenlaBex
 			uint lValue = 0;
 
 			// The filters are read under the shared lock, as every native call on the wheel is made.
-			Monitor.Enter(Handler.CameraDriverLock);
-			try
+			lock (Handler.CameraDriverLock)
 			{
 				// If the count cannot be read it stays 0, and then Position rejects every value.
 				FilterCount = 0;
@@ -245,10 +244,6 @@ namespace ASCOM.RenlaBex
 						}
 					}
 				}
-			}
-			finally
-			{
-				Monitor.Exit(Handler.CameraDriverLock);
 			}
 		}
 
@@ -452,16 +447,8 @@ namespace ASCOM.RenlaBex
 			{
 				if (!CameraConnected)
 					throw new System.Exception("Camera not connect.");
-				object Lock = CameraDriverLock;
-				Monitor.Enter(Lock);
-				try
-				{
+				lock (CameraDriverLock)
 					Driver.filtersReinitFilterWheel(CameraHandle);
-				}
-				finally
-				{
-					Monitor.Exit(Lock);
-				}
 				return "ok";
 			}
 			else
