@@ -21,8 +21,8 @@ namespace ASCOM.RenlaBex
         private Button cmdCancel;
         private Button cmdOK;
         private Panel WaitPanel;
-        private Label label8;
-        private Button button1;
+        private Label labelWait;
+        private Button buttonConfigureFilters;
         /// <summary>
         /// Empty means keep the current id. This is filled on OK or by a pick from the browse list.
         /// </summary>
@@ -85,7 +85,7 @@ namespace ASCOM.RenlaBex
 
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void buttonConfigureFilters_Click(object sender, EventArgs e)
         {
             try
             {
@@ -127,8 +127,8 @@ namespace ASCOM.RenlaBex
             this.cmdCancel = new System.Windows.Forms.Button();
             this.cmdOK = new System.Windows.Forms.Button();
             this.WaitPanel = new System.Windows.Forms.Panel();
-            this.label8 = new System.Windows.Forms.Label();
-            this.button1 = new System.Windows.Forms.Button();
+            this.labelWait = new System.Windows.Forms.Label();
+            this.buttonConfigureFilters = new System.Windows.Forms.Button();
             this.WaitPanel.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -181,32 +181,32 @@ namespace ASCOM.RenlaBex
             // 
             // WaitPanel
             // 
-            this.WaitPanel.Controls.Add(this.label8);
+            this.WaitPanel.Controls.Add(this.labelWait);
             this.WaitPanel.Location = new System.Drawing.Point(1, 2);
             this.WaitPanel.Name = "WaitPanel";
             this.WaitPanel.Size = new System.Drawing.Size(239, 121);
             this.WaitPanel.TabIndex = 15;
             this.WaitPanel.UseWaitCursor = true;
             // 
-            // label8
+            // labelWait
             // 
-            this.label8.AutoSize = true;
-            this.label8.Location = new System.Drawing.Point(84, 55);
-            this.label8.Name = "label8";
-            this.label8.Size = new System.Drawing.Size(70, 13);
-            this.label8.TabIndex = 0;
-            this.label8.Text = "Please wait...";
-            this.label8.UseWaitCursor = true;
+            this.labelWait.AutoSize = true;
+            this.labelWait.Location = new System.Drawing.Point(84, 55);
+            this.labelWait.Name = "labelWait";
+            this.labelWait.Size = new System.Drawing.Size(70, 13);
+            this.labelWait.TabIndex = 0;
+            this.labelWait.Text = "Please wait...";
+            this.labelWait.UseWaitCursor = true;
             // 
-            // button1
+            // buttonConfigureFilters
             // 
-            this.button1.Location = new System.Drawing.Point(15, 54);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(119, 24);
-            this.button1.TabIndex = 16;
-            this.button1.Text = "Configure filters ...";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.buttonConfigureFilters.Location = new System.Drawing.Point(15, 54);
+            this.buttonConfigureFilters.Name = "buttonConfigureFilters";
+            this.buttonConfigureFilters.Size = new System.Drawing.Size(119, 24);
+            this.buttonConfigureFilters.TabIndex = 16;
+            this.buttonConfigureFilters.Text = "Configure filters ...";
+            this.buttonConfigureFilters.UseVisualStyleBackColor = true;
+            this.buttonConfigureFilters.Click += new System.EventHandler(this.buttonConfigureFilters_Click);
             // 
             // WheelSetupDialogForm
             // 
@@ -219,7 +219,7 @@ namespace ASCOM.RenlaBex
             this.Controls.Add(this.label1);
             this.Controls.Add(this.cmdCancel);
             this.Controls.Add(this.cmdOK);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.buttonConfigureFilters);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;

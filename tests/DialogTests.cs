@@ -70,11 +70,11 @@ namespace ASCOM.RenlaBex.Tests
 			Assert.True(Dialogs.Drive(new StandaloneFilterWheel().SetupDialog,
 				(Setup, setup =>
 				{
-					Dialogs.Click(setup, "button1");
+					Dialogs.Click(setup, "buttonConfigureFilters");
 					Directory.CreateDirectory(folder);
 					File.WriteAllText(tool, "#!/bin/sh\ntouch " + started + "\n");
 					System.Diagnostics.Process.Start("chmod", "+x " + tool).WaitForExit();
-					Dialogs.Click(setup, "button1");
+					Dialogs.Click(setup, "buttonConfigureFilters");
 				}),
 				(Setup, setup => Dialogs.Click(setup, "cmdCancel"))));
 
