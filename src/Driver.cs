@@ -79,7 +79,7 @@ public class Driver
 	[DllImport(CameraDriverDllName, EntryPoint="filtersGetString", CharSet = CharSet.Ansi, CallingConvention=CallingConvention.Cdecl)]
 	public static extern byte filtersGetString(ulong Handle, uint Index, [In] int String_HIGH, StringBuilder String);
 	[DllImport(CameraDriverDllName, EntryPoint="filtersEnumerateFilters", CharSet = CharSet.Ansi,CallingConvention=CallingConvention.Cdecl)]
-	public static extern byte filtersEnumerateFilters(ulong Handle, uint Index, [In] int String_HIGH, StringBuilder String, out uint Color, out int Offest);
+	public static extern byte filtersEnumerateFilters(ulong Handle, uint Index, [In] int String_HIGH, StringBuilder String, out uint Color, out int Offset);
 	[DllImport(CameraDriverDllName, EntryPoint="filtersSetFilter", CallingConvention=CallingConvention.Cdecl)]
 	public static extern byte filtersSetFilter(ulong Handle, uint Index);
 	[DllImport(CameraDriverDllName, EntryPoint="filtersReinitFilterWheel", CallingConvention=CallingConvention.Cdecl)]

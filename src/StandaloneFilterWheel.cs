@@ -58,7 +58,7 @@ namespace ASCOM.RenlaBex
 
 		private uint FilterCount = 0;
 
-		private const string actionInitFiltres = "Init Filters";
+		private const string actionInitFilters = "Init Filters";
 
 		/// <summary>
 		/// On connect this is replaced by the lock of the shared CameraElem, so every driver on the
@@ -207,18 +207,18 @@ namespace ASCOM.RenlaBex
 		private void OnCameraConnected()
 		{
 			int i;
-			int n;
+			int Offset;
 
 			// The entry exists here because ConnectCamera succeeded for this id.
-			CameraElem Handler = CameraHandler.FindId(CameraId, out i);
+			CameraElem Entry = CameraHandler.FindId(CameraId, out i);
 
 			ConnectedCameraId = CameraId;
-			CameraDriverLock = Handler.CameraDriverLock;
+			CameraDriverLock = Entry.CameraDriverLock;
 
 			uint lValue = 0;
 
 			// The filters are read under the shared lock, as every native call on the wheel is made.
-			lock (Handler.CameraDriverLock)
+			lock (Entry.CameraDriverLock)
 			{
 				// If the count cannot be read it stays 0, and then Position rejects every value.
 				FilterCount = 0;
@@ -231,16 +231,16 @@ namespace ASCOM.RenlaBex
 					FilterNames = new string[FilterCount];
 					// One buffer is reused for every name. Passing 255 keeps the writes within its 256
 					// capacity.
-					StringBuilder String = new StringBuilder(256);
+					StringBuilder FilterName = new StringBuilder(256);
 					uint Color;
 					for (uint Ind = 0; Ind < FilterCount; Ind++)
 					{
 						// A filter whose entry cannot be read keeps a null name and a zero offset in
 						// freshly allocated arrays.
-						if (Driver.filtersEnumerateFilters(CameraHandle, Ind, 255, String, out Color, out n) != 0)
+						if (Driver.filtersEnumerateFilters(CameraHandle, Ind, 255, FilterName, out Color, out Offset) != 0)
 						{
-							FilterNames[Ind] = String.ToString();
-							FilterOffsets[Ind] = n;
+							FilterNames[Ind] = FilterName.ToString();
+							FilterOffsets[Ind] = Offset;
 						}
 					}
 				}
@@ -426,7 +426,7 @@ namespace ASCOM.RenlaBex
 		public ArrayList SupportedActions
 		{
 			// This is the only action. Action matches its name case-insensitively.
-			get { return new ArrayList(1) { actionInitFiltres }; }
+			get { return new ArrayList(1) { actionInitFilters }; }
 		}
 
 
@@ -443,7 +443,7 @@ namespace ASCOM.RenlaBex
 		public string Action(string actionName, string actionParameters)
 		{
 			// The native re-initialise runs on the handle currently held, under the shared lock.
-			if (actionName.ToUpper() == actionInitFiltres.ToUpper())
+			if (actionName.ToUpper() == actionInitFilters.ToUpper())
 			{
 				if (!CameraConnected)
 					throw new System.Exception("Camera not connect.");
