@@ -55,9 +55,7 @@ namespace ASCOM.RenlaBex
 					uint Id = (uint)CameraIds[Ind];
 
                     byte ibTest = 0;
-					ulong Handle = 0;
-
-					Handle = Driver.filtersCreate(Id);
+					ulong Handle = Driver.filtersCreate(Id);
 					// Both 0 and all ones mean the create call failed.
 					if (Handle != 0xFFFFFFFFFFFFFFFF && Handle != 0)
 					{

@@ -125,9 +125,9 @@ namespace ASCOM.RenlaBex
                 //  Name of driver is registered with the profile manager.
                 //  It will be listed in the Chooser.
                 if (bRegister)
-                    P.Register(RenlaBex.StandaloneFilterWheel.s_csWheelDriverID, RenlaBex.StandaloneFilterWheel.s_csWheelDriverDescription);
+                    P.Register(s_csWheelDriverID, s_csWheelDriverDescription);
                 else
-                    P.Unregister(RenlaBex.StandaloneFilterWheel.s_csWheelDriverID);
+                    P.Unregister(s_csWheelDriverID);
             }
 		}
 
@@ -174,7 +174,7 @@ namespace ASCOM.RenlaBex
 					// This drops only the filter claim. The handler releases the native handle
 					// once neither claim remains on the id.
 					CameraHandler.DisconnectCamera(ConnectedCameraId, false, true);
-					CameraHandle = (ulong)0xFFFFFFFFFFFFFFFF;
+					CameraHandle = 0xFFFFFFFFFFFFFFFF;
 				}
 				CameraConnected = false;
 				OnCameraDisconnected();
@@ -188,7 +188,7 @@ namespace ASCOM.RenlaBex
 			if (CameraHandle != 0xFFFFFFFFFFFFFFFF)
 			{
 				CameraHandler.DisconnectCamera(ConnectedCameraId, false, true);
-				CameraHandle = (ulong)0xFFFFFFFFFFFFFFFF;
+				CameraHandle = 0xFFFFFFFFFFFFFFFF;
 			}
 			// If no wheel is enumerated the id stays 0. A found id is kept and is later saved by
 			// the setup dialog.
@@ -196,7 +196,7 @@ namespace ASCOM.RenlaBex
 				CameraId = CameraHandler.GetFirstCamera();
 			// This fails when this process already holds the filter claim for the id, or when the
 			// system-wide event for the id already exists.
-			if (CameraHandler.ConnectCamera(CameraId, false, true) == true)
+			if (CameraHandler.ConnectCamera(CameraId, false, true))
 				CameraHandle = CameraHandler.GetCameraHandle(CameraId);
 			if (CameraHandle != 0xFFFFFFFFFFFFFFFF)
 				OnCameraConnected();

@@ -77,7 +77,6 @@ namespace ASCOM.RenlaBex
                 CameraIdText = textBoxCameraID.Text;
             }
             cb.Dispose();
-            cb = null;
         }
 
         private void WheelSetupDialogForm_Load(object sender, EventArgs e)
@@ -99,7 +98,6 @@ namespace ASCOM.RenlaBex
             catch
             {
             }
-            return;
         }
 
         /// <summary>
